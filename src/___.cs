@@ -119,12 +119,12 @@ namespace 模拟服务端
                     host.Open();
 
                 }
-                this.BeginInvoke(new EventHandler(_开启服务正常),null);
+                this.BeginInvoke(new EventHandler(_开启服务正常),null, EventArgs.Empty);
             }
             catch(Exception exp)
             {
                 MessageBox.Show("开启服务时出错！"+exp.Message);
-                this.BeginInvoke(new EventHandler(_退出程序), null);
+                this.BeginInvoke(new EventHandler(_退出程序), null, EventArgs.Empty);
                 
             }
         }

@@ -81,9 +81,9 @@ namespace 模拟服务端
             ctx.OutgoingResponse.Headers.Add("Access-Control-Allow-Origin", "*");
 
 
-            var result = new List<double>();                //注意：如果股票代码 Code 不存在的话，这里会出错！！！
+            var result = new List<double>();
             lock(全局数据.股票价格锁)
-                result = 全局数据.股票s.Single(m => m.Code.Equals(Code)).Price;
+                result = 全局数据.股票s.SingleOrDefault(m => m.Code.Equals(Code))?.Price ?? result;
             return result;
         }
 
@@ -207,6 +207,9 @@ namespace 模拟服务端
         //查询账户余额
         public double getBalance(string UserName)
         {
+            var ctx = WebOperationContext.Current;
+            ctx.OutgoingResponse.Headers.Add("Access-Control-Allow-Origin", "*");
+
             try
             {
                 var user = 全局数据.用户s.Single(m => m.UserName.Equals(UserName));
