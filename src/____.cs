@@ -130,7 +130,7 @@ namespace 模拟服务端
         static void t_随机生成股票价格()
         {
             double last;
-            Random r;
+            Random r = new Random();
             while (true)
             {
                 Thread.Sleep(5000);
@@ -141,10 +141,8 @@ namespace 模拟服务端
                     {
                         last = i.Price.First();
                         var range = (i.Code.StartsWith("3") || i.Code.StartsWith("0")) ? 200 : 100;
-                        r = new Random();
                         var rp = r.Next(range) * 0.001;
                         var dif = last * rp;
-                        r = new Random();
 
                         var newprice = r.Next(100) > 50 ? last + dif : last - dif;
 
