@@ -18,13 +18,16 @@ namespace 模拟服务端
             var ctx = WebOperationContext.Current;
             ctx.OutgoingResponse.Headers.Add("Access-Control-Allow-Origin", "*");
 
-            //检查数据合法性
-            if (string.IsNullOrEmpty(UserName)) return false;
-            if (全局数据.用户s.Exists(m => m.UserName.Equals(UserName))) return false;
+            lock (全局数据.股票价格锁)
+            {
+                //检查数据合法性
+                if (string.IsNullOrEmpty(UserName)) return false;
+                if (全局数据.用户s.Exists(m => m.UserName.Equals(UserName))) return false;
 
-            //再添加
-            全局数据.用户s.Add(new User(UserName, PWD));
-            return true;
+                //再添加
+                全局数据.用户s.Add(new User(UserName, PWD));
+                return true;
+            }
 
         }
 
@@ -83,7 +86,7 @@ namespace 模拟服务端
 
             var result = new List<double>();
             lock(全局数据.股票价格锁)
-                result = 全局数据.股票s.SingleOrDefault(m => m.Code.Equals(Code))?.Price ?? result;
+                result = 全局数据.股票s.SingleOrDefault(m => m.Code.Equals(Code))?.Price.ToList() ?? result;
             return result;
         }
 
@@ -191,7 +194,8 @@ namespace 模拟服务端
             ctx.OutgoingResponse.Headers.Add("Access-Control-Allow-Origin", "*");
             
             var user = 全局数据.用户s.Single(m => m.UserName.Equals(UserName));
-            return user.Inventory;
+            lock (全局数据.股票价格锁)
+                return new Dictionary<string, int>(user.Inventory);
         }
 
         //查询交易历史
@@ -201,7 +205,8 @@ namespace 模拟服务端
             ctx.OutgoingResponse.Headers.Add("Access-Control-Allow-Origin", "*");
 
             var user = 全局数据.用户s.Single(m => m.UserName.Equals(UserName));
-            return user.Record;
+            lock (全局数据.股票价格锁)
+                return user.Record.ToList();
         }
 
         //查询账户余额
