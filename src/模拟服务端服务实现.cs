@@ -110,18 +110,18 @@ namespace 模拟服务端
                 var user = 全局数据.用户s.Single(m => m.UserName.Equals(UserName));
                 var stock = 全局数据.股票s.Single(m => m.Code.Equals(Code));
                 //1-2 计算股票涨跌幅
-                var yeterday = stock.Price.Last();
+                var yesterday = stock.Price.Last();
                 var range = (stock.Code.StartsWith("3") || stock.Code.StartsWith("0")) ? 0.2 : 0.1;
-                var maxprice=yeterday*range;
+                var maxprice=yesterday*range;
                 //1-3 生成实际成交价格
                 var r = new Random();
                 var realprice = stock.Price.Last() * r.Next(91, 101) / 100.0;
-                if (realprice > yeterday + maxprice)
-                    realprice = yeterday + maxprice;
-                if (realprice < yeterday - maxprice)
-                    realprice = yeterday - maxprice;
+                if (realprice > yesterday + maxprice)
+                    realprice = yesterday + maxprice;
+                if (realprice < yesterday - maxprice)
+                    realprice = yesterday - maxprice;
                 //2 检查股票价格是否合法
-                if (Price > yeterday + maxprice || Price < yeterday - maxprice)
+                if (Price > yesterday + maxprice || Price < yesterday - maxprice)
                 {
                     //非法股票报单
                     record.State = TradeState.ScrapBill;
